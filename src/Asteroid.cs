@@ -18,9 +18,8 @@ public class Asteroid : MonoBehaviour
 	{
 		rb = GetComponent<Rigidbody2D>();
 		view = GetComponent<PhotonView>();
-		// The int cast applies before the multiply, so a lossy scale of 1.9 gives 1 * 70 = 70
-		// health, and any scale below 1 gives 0.
-		maxHealth = (int)transform.lossyScale.x * 70;
+		// Health follows the size: 70 per unit of lossy scale, so 1.9 gives 133 and 0.5 gives 35.
+		maxHealth = (int)(transform.lossyScale.x * 70);
 		health = maxHealth;
 		maxScale = transform.lossyScale;
 	}

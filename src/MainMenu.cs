@@ -1,6 +1,5 @@
 using Photon.Pun;
 using Photon.Realtime;
-using Photon.Pun.UtilityScripts;
 using TMPro;
 using UnityEngine;
 
