@@ -43,6 +43,18 @@ public static class Host
 
 	public static void Run(string line)
 	{
+		try
+		{
+			Command(line);
+		}
+		catch (Exception e)
+		{
+			Console.WriteLine($"error: {e.GetBaseException().GetType().Name}: {e.GetBaseException().Message}");
+		}
+	}
+
+	static void Command(string line)
+	{
 		string[] words = line.Trim().Split(' ', 3);
 		string arg = words.Length > 1 ? words[1] : "", rest = words.Length > 2 ? words[2] : "";
 		switch (words[0])

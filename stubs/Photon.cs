@@ -29,7 +29,7 @@ namespace Photon.Pun
 {
 	public class PunRPC : Attribute { }
 
-	public enum RpcTarget { All, Others }
+	public enum RpcTarget { All }
 
 	public class MonoBehaviourPunCallbacks : MonoBehaviour
 	{
@@ -47,10 +47,9 @@ namespace Photon.Pun
 		public bool IsMine => Owner == PhotonNetwork.LocalPlayer || (Owner == null && PhotonNetwork.IsMasterClient);
 		public void TransferOwnership(Player newOwner) => Owner = newOwner;
 
-		/// <summary>Calls the [PunRPC] method of that name on this object's scripts, on this client when the target includes it.</summary>
+		/// <summary>Calls the [PunRPC] method of that name on this object's scripts; All includes this client.</summary>
 		public void RPC(string methodName, RpcTarget target, params object[] parameters)
 		{
-			if (target == RpcTarget.Others) { return; }
 			foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
 			{
 				MethodInfo method = script.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

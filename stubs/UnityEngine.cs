@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static Vector2 operator /(Vector2 a, float f) => new Vector2(a.x / f, a.y / f);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-		public override string ToString() => $"({x:0.00}, {y:0.00})";
 	}
 
 	public struct Vector3
@@ -42,7 +41,6 @@ namespace UnityEngine
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator *(Vector3 a, float f) => new Vector3(a.x * f, a.y * f, a.z * f);
-		public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
 	}
 
 	public struct Vector2Int
@@ -75,6 +73,7 @@ namespace UnityEngine
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 	}
 
+	// Seeded, so that the same commands play the same session again.
 	public static class Random
 	{
 		static readonly System.Random random = new System.Random(1);
@@ -197,7 +196,6 @@ namespace UnityEngine
 		}
 
 		internal override bool dead => destroyed;
-		public bool activeSelf => active;
 		public bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) => active = value;
 		public T GetComponent<T>() => comps.OfType<T>().FirstOrDefault();

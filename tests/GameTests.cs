@@ -263,6 +263,9 @@ public class GameTests
 		Do("hold D 0.5", "hold W 4", "wait 15");
 		Assert.DoesNotContain("HitPoints: 10", Screen);
 		Assert.Contains("sound: Hit", output.ToString());
+		(int enemies, int money) = (Count<EnemyAI>(), Count<Money>());
+		One<EnemyAI>().ShotWithBullet(10);
+		Assert.Equal((enemies - 1, money + 3), (Count<EnemyAI>(), Count<Money>()));
 	}
 
 	[Fact]
