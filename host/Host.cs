@@ -68,11 +68,11 @@ public static class Host
 			case "hold" when Enum.IsDefined(typeof(KeyCode), arg) && float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float held):
 				Frames(held, Enum.Parse<KeyCode>(arg));
 				break;
-			case "type" when Find<TMP_InputField>(arg) != null:
-				Find<TMP_InputField>(arg).text = rest;
+			case "type" when Find<TMP_InputField>(arg) is TMP_InputField field:
+				field.text = rest;
 				break;
-			case "click" when Find<Button>(arg) != null:
-				Find<Button>(arg).onClick();
+			case "click" when Find<Button>(arg) is Button button:
+				button.onClick();
 				Engine.Frame();
 				break;
 			case "join" when rest != "":
