@@ -52,7 +52,7 @@ namespace Photon.Pun
 		{
 			foreach (MonoBehaviour script in GetComponents<MonoBehaviour>())
 			{
-				MethodInfo method = script.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				MethodInfo method = Engine.Method(script, methodName);
 				if (method != null && method.IsDefined(typeof(PunRPC))) { method.Invoke(script, parameters); }
 			}
 		}

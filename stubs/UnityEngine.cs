@@ -481,14 +481,21 @@ namespace UnityEngine
 		/// <summary>Calls a script's method by name, as Unity sends its messages; an IEnumerator result runs as a coroutine.</summary>
 		internal static void Call(MonoBehaviour m, string name, params object[] args)
 		{
-			if (!methods.TryGetValue((m.GetType(), name), out MethodInfo method))
-				methods[(m.GetType(), name)] = method = m.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			MethodInfo method = Method(m, name);
 			if (method is null) { return; }
 			try
 			{
 				if (method.Invoke(m, method.GetParameters().Length == 0 ? null : args) is IEnumerator steps) { Run(m, steps); }
 			}
 			catch (Exception e) { Error(e, m, name); }
+		}
+
+		/// <summary>The script's own method of that name, public or not; null where it has none.</summary>
+		internal static MethodInfo Method(MonoBehaviour m, string name)
+		{
+			if (!methods.TryGetValue((m.GetType(), name), out MethodInfo method))
+				methods[(m.GetType(), name)] = method = m.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			return method;
 		}
 
 		// As Unity's console: the error is printed and the game goes on.
