@@ -118,7 +118,8 @@ public class EnemyAI : MonoBehaviour
 
     public void ShotWithBullet(int damage)
     {
-        if (view.IsMine)
+        // A second bullet in the frame of the enemy's destroy is not counted.
+        if (view.IsMine && hitPoints > 0)
         {
             hitPoints -= damage;
             CheckForDieOrRun();

@@ -20,8 +20,9 @@ public class EnemyRadio : MonoBehaviour
 
 	public void HitWithBullet(int damage)
 	{
-		// Damage and spawning run only on the master client, which owns the radio's hit points.
-		if (PhotonNetwork.IsMasterClient)
+		// Damage and spawning run only on the master client, which owns the radio's hit points, and
+		// only while the radio stands: a second bullet in the frame of its destroy is not counted.
+		if (PhotonNetwork.IsMasterClient && hitPoints > 0)
 		{
 			hitPoints -= damage;
 			// Each hit spawns a guard with a chance of 1 in guardSpawnChanceOneOutOf, using the

@@ -90,11 +90,11 @@ public class InGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sends the new absolute total, not the change, so every client overwrites its bank value with
-	/// what this client computed from its own copy.
+	/// Sends the change, not a total, so every client adds it to its own bank value and changes
+	/// made at nearly the same time by two players are all kept.
 	/// </summary>
 	public void UpdateBankMoney(int change)
-	{	myPlayer.view.RPC("ChangeBankMoney", RpcTarget.All, communityBank.communityBankMoney + change);		
+	{	myPlayer.view.RPC("ChangeBankMoney", RpcTarget.All, change);		
 	}
 
 	public void GetCoordinatesText()

@@ -142,9 +142,9 @@ public class PlayerController : MonoBehaviour
 		shownStationHealth = health;
 	}
 
-	[PunRPC] private void ChangeBankMoney(int total)
+	[PunRPC] private void ChangeBankMoney(int change)
 	{	CommunityBank bank = FindObjectOfType<CommunityBank>();
-		bank.communityBankMoney = total;
+		bank.communityBankMoney += change;
 		bank.UpdateBankMoneyText();
 	}
 

@@ -264,7 +264,10 @@ public class GameTests
 		Assert.DoesNotContain("HitPoints: 10", Screen);
 		Assert.Contains("sound: Hit", output.ToString());
 		(int enemies, int money) = (Count<EnemyAI>(), Count<Money>());
-		One<EnemyAI>().ShotWithBullet(10);
+		EnemyAI enemy = One<EnemyAI>();
+		// Two bullets in one frame: the enemy dies and drops its money once.
+		enemy.ShotWithBullet(10);
+		enemy.ShotWithBullet(10);
 		Assert.Equal((enemies - 1, money + 3), (Count<EnemyAI>(), Count<Money>()));
 	}
 
@@ -305,6 +308,8 @@ public class GameTests
 		Assert.True(Count<EnemyAI>() > 0);
 		Do("wait 20");
 		Assert.DoesNotContain("HitPoints: 10", Screen);
+		// Two bullets in one frame destroy the second radio once.
+		radios[1].HitWithBullet(5);
 		radios[1].HitWithBullet(5);
 		Do("wait 0");
 		Assert.StartsWith("[Game]", Screen);
