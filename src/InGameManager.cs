@@ -53,7 +53,6 @@ public class InGameManager : MonoBehaviour
 	private bool hasPlayedCritLowFuel;
 	private bool hasPlayedLowShipIntegrity;
 	private bool hasPlayedCritLowShipIntegrity;
-	private CommunityBank communityBank;
 	[SerializeField] private TextMeshProUGUI shopPlayerMoneyText;
 
 	public void OpenStationUI()
@@ -269,7 +268,6 @@ public class InGameManager : MonoBehaviour
 
 	private void Start() 
 	{	stationCanvas = stationCanvasObject.GetComponent<Canvas>();
-		communityBank = FindObjectOfType<CommunityBank>();
 		upgrades = gameObject.GetComponent<Upgrades>();
 		soundPlayer = FindObjectOfType<SoundPlayer>();
 		
