@@ -45,7 +45,7 @@ public class Asteroid : MonoBehaviour
 			// Pushes the asteroid along the saw's own velocity, scaled up by 10.
 			rb.AddForce(collision.attachedRigidbody.velocity * 10f);
 			health--;
-			float percentRemaining = ((float)health / (float)maxHealth);
+			float percentRemaining = ((float)health / maxHealth);
 			// Shrinking stops at 30% of full health, so the asteroid never scales below 30% of its
 			// starting size.
 			if (percentRemaining > 0.3f)

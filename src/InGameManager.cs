@@ -363,8 +363,7 @@ public class InGameManager : MonoBehaviour
 	/// GetBaseLocatorArrow adds another such loop.
 	/// </summary>
 	private System.Collections.IEnumerator BaseLocator()
-	{	Vector3 _playerPos = myPlayer.transform.position;
-		Vector3 difference = spaceStationTransform.position - _playerPos;
+	{	Vector3 difference = spaceStationTransform.position - myPlayer.transform.position;
 		// Flattens the vector so the angle is measured only in the 2D plane.
 		difference.z = 0;
 		float rotZ = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;

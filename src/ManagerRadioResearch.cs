@@ -36,7 +36,7 @@ public class ManagerRadioResearch : MonoBehaviour
     }
     public void LosePlayerDataFromDie()
     {	playerData = 0;
-    	dataCollectionText.text = string.Format("Data: {0}", 0);
+    	dataCollectionText.text = string.Format("Data: {0}", playerData);
     }
     public void ResearchButtonClicked()
     {	if (manager.money >= startResearchCost)
