@@ -12,8 +12,7 @@ public class SetupInGame : MonoBehaviour
 	[SerializeField] Vector2 asteroidAreaCorner1;
 	[SerializeField] Vector2 asteroidAreaCorner2;
 
-	// Sits last in the scene, so the other scripts have started (InGameManager has found the
-	// community bank) when the ship is handed on.
+	// Sits last in the scene, so the other scripts have started when the ship is handed on.
 	private void Start() 
 	{	GameObject player = PhotonNetwork.Instantiate(playerPrefab.name, playerSpawnPos.position, Quaternion.identity);
 		FindObjectOfType<InGameManager>().GetMyPlayer(player);

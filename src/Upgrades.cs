@@ -167,7 +167,7 @@ public class Upgrades : MonoBehaviour
                 weaponsUpgradeCost += weaponsUpgradeIncrease;
                 weaponsText.text = weaponsUpgradeCost.ToString();
             }
-            // Cases 1, 2 and 4 use myPlayer, which is only set by GetMyPlayer.
+            // Every case uses myPlayer, which is only set by GetMyPlayer.
             switch (weaponsUpgradeLevel)
             {
                 case 1:  //Gun
