@@ -5,9 +5,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
-using Pathfinding;
 using Photon.Pun;
 using TMPro;
 using UnityEngine;
