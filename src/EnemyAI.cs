@@ -110,15 +110,18 @@ public class EnemyAI : MonoBehaviour
     {
         healingLocation = location;
     }
+    // A saw cut or a second bullet in the frame of the enemy's destroy is not counted.
     public void HitWithSaw()
     {
-        hitPoints -= 1;
-        CheckForDieOrRun();
+        if (hitPoints > 0)
+        {
+            hitPoints -= 1;
+            CheckForDieOrRun();
+        }
     }
 
     public void ShotWithBullet(int damage)
     {
-        // A second bullet in the frame of the enemy's destroy is not counted.
         if (view.IsMine && hitPoints > 0)
         {
             hitPoints -= damage;

@@ -265,9 +265,10 @@ public class GameTests
 		Assert.Contains("sound: Hit", output.ToString());
 		(int enemies, int money) = (Count<EnemyAI>(), Count<Money>());
 		EnemyAI enemy = One<EnemyAI>();
-		// Two bullets in one frame: the enemy dies and drops its money once.
+		// Two bullets and a saw cut in one frame: the enemy dies and drops its money once.
 		enemy.ShotWithBullet(10);
 		enemy.ShotWithBullet(10);
+		enemy.HitWithSaw();
 		Assert.Equal((enemies - 1, money + 3), (Count<EnemyAI>(), Count<Money>()));
 	}
 
